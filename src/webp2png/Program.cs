@@ -44,7 +44,7 @@ namespace Webp2PNG
             // directory.
             if (dir == null || dir=="")
             {
-                dir = ".\\";
+                dir = ".";
             }
 
             string file = Path.GetFileName(files);
