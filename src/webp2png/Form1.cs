@@ -333,6 +333,11 @@ namespace webp2png
                 // 画像に付与されたコメントをクリア
                 image.Comment = "";
 
+                // 元ファイルの日時は、出力で上書きされる前に取得しておく
+                DateTime creationTime = File.GetCreationTime(filePath);
+                DateTime lastWriteTime = File.GetLastWriteTime(filePath);
+                DateTime lastAccessTime = File.GetLastAccessTime(filePath);
+
                 // With both formats checked, this ends up holding the PNG path, since the PNG
                 // block runs second.
                 string fileNameNew = "";
@@ -360,7 +365,7 @@ namespace webp2png
                     {
                         // Dates are copied after Write, because writing the file sets them to the
                         // current time.
-                        this.chgdate(filePath, fileNameNew);
+                        this.chgdate(creationTime, lastWriteTime, lastAccessTime, fileNameNew);
                     }
                 }
 
@@ -379,9 +384,9 @@ namespace webp2png
                     //日付保持オプションが有効な場合
                     if (chkKeepDate.Checked)
                     {
-                        // The source still exists at this point, because any delete comes only
-                        // after both formats are written.
-                        this.chgdate(filePath, fileNameNew);
+                        // The dates were read before either write, so a source written over by
+                        // the JPEG or PNG output still gives its own.
+                        this.chgdate(creationTime, lastWriteTime, lastAccessTime, fileNameNew);
                     }
                 }
 
@@ -396,15 +401,8 @@ namespace webp2png
         }
 
         //日付を保持するメゾット
-        private void chgdate(string fileA, string fileB)
+        private void chgdate(DateTime creationTime, DateTime lastWriteTime, DateTime lastAccessTime, string fileB)
         {
-
-            // ファイル A の作成日時（ここが重要！）を取得
-            DateTime creationTime = File.GetCreationTime(fileA);
-            // 参考：ファイル A の更新日時を取得
-            DateTime lastWriteTime = File.GetLastWriteTime(fileA);
-            // 参考：ファイル A の前回アクセス日時を取得
-            DateTime lastAccessTime = File.GetLastAccessTime(fileA);
 
             // ファイル B の作成日時を、ファイル A 作成日時と同じ設定する。
             File.SetCreationTime(fileB, creationTime);

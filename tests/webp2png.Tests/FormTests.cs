@@ -115,6 +115,8 @@ namespace webp2png.Tests
             string deleted = Copy("commented.png", "b.png");
             string overwritten = Copy("commented.png", "c.png");
             string unwritten = Copy("commented.png", "d.png");
+            var date = new DateTime(2001, 2, 3, 4, 5, 6);
+            File.SetLastWriteTime(overwritten, date);
             Check("chkAutoDelete", true);
 
             Drop(deleted);
@@ -128,6 +130,8 @@ namespace webp2png.Tests
             // The comment is cleared from what is written.
             Assert.DoesNotContain("kept comment", File.ReadAllText(Path.Combine(dir, "b.jpg")));
             Assert.DoesNotContain("kept comment", File.ReadAllText(overwritten));
+            // A source written over in place keeps its own date from before.
+            Assert.Equal(date, File.GetLastWriteTime(overwritten));
             Assert.True(File.Exists(unwritten));
             Assert.Equal(new[] { "b.jpg", "c.png", "d.png" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
         }
